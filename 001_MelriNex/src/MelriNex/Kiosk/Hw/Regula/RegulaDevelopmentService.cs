@@ -1,0 +1,49 @@
+using MelriNex.Kiosk.Hw.Models;
+using MelriNex.Kiosk.Hw.Regula.Configuration;
+using Microsoft.Extensions.Options;
+
+namespace MelriNex.Kiosk.Hw.Regula
+{
+    public class RegulaDevelopmentService : IScannerDevice
+    {
+        private IFilesHttpClient _filesHttpClient;
+        private IOptionsMonitor<RegulaDevelopmentConfiguration> _options;
+        public RegulaDevelopmentService(IFilesHttpClient filesHttpClient, IOptionsMonitor<RegulaDevelopmentConfiguration> options)
+        {
+            _filesHttpClient = filesHttpClient;
+            _options = options;
+        }
+
+        public ScannerStatus Connect() => _options.CurrentValue.GetOption().Status;
+
+        /// <summary>
+        /// Always reports Connecting, whatever the configured status.
+        /// </summary>
+        public ScannerStatus Disconnect() => ScannerStatus.Connecting;
+
+        public bool ProcessServiceDiagnostic() => _options.CurrentValue.GetOption().ProcessServiceDiagnostic;
+
+        /// <summary>
+        /// Blocks on each download with Result, so a scan waits for every configured image before
+        /// returning.
+        /// </summary>
+        public ScanerDocument Scan(string sessionId)
+        {
+            var devOptions = _options.CurrentValue.GetOption();
+            // With no sample document configured the result is null and nothing is downloaded.
+            if (devOptions.ScannerDocument != null)
+            {
+                var photo = devOptions.DocumentFacePhotoUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.DocumentFacePhotoUrl, "docPortraint_").Result : null;
+                var scanPageIR = devOptions.ScanPageIRUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageIRUrl, "ir_").Result : null;
+                var ScanPageUV = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "uv_").Result : null;
+                var ScanPageWite = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "white_").Result : null;
+                // The with copies leave the configured sample untouched, so image fields from one
+                // session never leak into the next.
+                var dev = devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = ScanPageUV, ScanPageWite = ScanPageWite } };
+                return dev;
+            }
+            else
+                return devOptions.ScannerDocument;
+        }
+    }
+}
