@@ -2,9 +2,7 @@ using MelriNex.Kiosk.Hw;
 using MelriNex.Kiosk.Hw.Regula;
 using MelriNex.Kiosk.Hw.Regula.Configuration;
 using MelriNex.Kiosk.Hw.Regula.Settings;
-using ASO.Regula.Abstractions;
-using ASO.Regula.Linux;
-using ASO.Regula.Linux.Options;
+using READERDEMO;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -12,7 +10,7 @@ using Microsoft.Extensions.Options;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
-public static class ServiceCollectionExtensions
+public static partial class ServiceCollectionExtensions
 {
     /// <summary>
     /// Adds the Regula document reader services to the specified IServiceCollection using the given configuration.

@@ -5,7 +5,7 @@ using Microsoft.Extensions.Configuration;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
-public static class ServiceCollectionExtensions
+public static partial class ServiceCollectionExtensions
 {
 	public static IServiceCollection AddAlertService(this IServiceCollection services, IConfiguration configureOptions)
 	{

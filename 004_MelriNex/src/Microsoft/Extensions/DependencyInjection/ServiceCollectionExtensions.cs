@@ -16,7 +16,7 @@ using Microsoft.Extensions.Options;
 /// development switch. Callers must also configure KioskServiceConfiguration, which the camera
 /// service and login client read but this method does not register.
 /// </summary>
-public static class ServiceCollectionExtensions
+public static partial class ServiceCollectionExtensions
 {
     public static IServiceCollection AddFaceCameraService(this IServiceCollection services, IConfiguration configureOptions)
     {

@@ -168,7 +168,7 @@ namespace MelriNex.Kiosk.Hw.Regula
 
             // 1. check device connect
             ScannerStatus connectStatus = Connect();
-            if (connectStatus != ScannerStatus.Connect)
+            if (connectStatus != ScannerStatus.Connected)
             {
                 _logger.LogCritical("Regula: Self-diagnostic failed. Can't connect to SDK. Scanner in {status} state!", connectStatus);
                 return false;
@@ -185,7 +185,7 @@ namespace MelriNex.Kiosk.Hw.Regula
             }
 
             // 3. discinnect device
-            if (Disconnect() != ScannerStatus.NotConncted)
+            if (Disconnect() != ScannerStatus.Disconnected)
             {
                 _logger.LogCritical("Regula: Self-diagnostic failed. Can't disconnect from SDK. Scanner in {status} state!", connectStatus);
                 return false;
@@ -222,25 +222,25 @@ namespace MelriNex.Kiosk.Hw.Regula
                 }
 
                 // The SDK can be connected while no scanner is attached or ready. Both cases
-                // report NotReady, not Connect.
+                // report Crashed, not Connected.
                 if (_regulaReader.AvailableDevicesCount < 1)
                 {
                     _logger.LogCritical("Regula: There are no available devices!");
-                    return ScannerStatus.NotReady;
+                    return ScannerStatus.Crashed;
                 }
                 if (!_regulaReader.IsDeviceReady)
                 {
                     _logger.LogCritical("Regula: Device is not ready!");
-                    return ScannerStatus.NotReady;
+                    return ScannerStatus.Crashed;
                 }
 
-                return ScannerStatus.Connect;
+                return ScannerStatus.Connected;
             }
             catch (Exception e)
             {
                 _logger.LogCritical("Regula: throw an exception: {message}", e.Message);
                 _connecting = false;
-                return ScannerStatus.NotReady;
+                return ScannerStatus.Crashed;
             }
         }
 
@@ -262,12 +262,12 @@ namespace MelriNex.Kiosk.Hw.Regula
                 }
                 // Also returned when the SDK was not connected to begin with, so calling
                 // Disconnect twice is harmless.
-                return ScannerStatus.NotConncted;
+                return ScannerStatus.Disconnected;
             }
             catch (Exception e)
             {
                 _logger.LogCritical("Regula: throw an exception: {message}", e.Message);
-                return ScannerStatus.NotReady;
+                return ScannerStatus.Crashed;
             }
         }
 

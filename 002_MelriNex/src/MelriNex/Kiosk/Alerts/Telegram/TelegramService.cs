@@ -36,7 +36,7 @@ public class TelegramService : IAlertService
 
 		// Markdown parsing means unbalanced markup characters in the message can make the send
 		// fail.
-		await client.SendTextMessageAsync(this._techChatId, message, parseMode: ParseMode.Markdown,
+		await client.SendMessage(this._techChatId, message, parseMode: ParseMode.Markdown,
 			disableNotification: !notify);
 	}
 
@@ -44,7 +44,7 @@ public class TelegramService : IAlertService
 	{
 		var client = new TelegramBotClient(this._token);
 
-		await client.SendTextMessageAsync(this._staffChatId, message, parseMode: ParseMode.Markdown,
+		await client.SendMessage(this._staffChatId, message, parseMode: ParseMode.Markdown,
 			disableNotification: !notify);
 	}
 
@@ -56,7 +56,7 @@ public class TelegramService : IAlertService
 		// upload short.
 		await using var stream = System.IO.File.OpenRead(photoPath);
 		// Photos to staff are always sent silently, unlike text messages.
-		await client.SendPhotoAsync(this._staffChatId,
+		await client.SendPhoto(this._staffChatId,
 			InputFile.FromStream(stream),
 			caption: message,
 			parseMode: ParseMode.Markdown,

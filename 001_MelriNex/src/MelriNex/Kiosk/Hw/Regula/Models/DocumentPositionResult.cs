@@ -1,0 +1,5 @@
+namespace MelriNex.Kiosk.Hw.Regula.Models;
+
+public class DocumentPositionResult : ResultBase
+{
+}
