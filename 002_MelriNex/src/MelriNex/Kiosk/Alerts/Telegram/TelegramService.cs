@@ -18,6 +18,7 @@ public class TelegramService : IAlertService
 	private readonly string _token;
 	private readonly string _staffChatId;
 	private readonly string _techChatId;
+	private readonly string? _baseUrl;
 
 	public TelegramService(ILogger<TelegramService> logger, IOptions<TelegramServiceConfiguration> options)
 	{
@@ -28,11 +29,12 @@ public class TelegramService : IAlertService
 		this._token = options.Value.Token;
 		this._staffChatId = options.Value.StaffChatId;
 		this._techChatId = options.Value.TechChatId;
+		this._baseUrl = string.IsNullOrEmpty(options.Value.BaseUrl) ? null : options.Value.BaseUrl;
 	}
 
 	public async Task SendMessage2TechAsync(string message, bool notify = true)
 	{
-		var client = new TelegramBotClient(this._token);
+		var client = new TelegramBotClient(new TelegramBotClientOptions(this._token, this._baseUrl));
 
 		// Markdown parsing means unbalanced markup characters in the message can make the send
 		// fail.
@@ -42,7 +44,7 @@ public class TelegramService : IAlertService
 
 	public async Task SendMessage2StaffAsync(string message, bool notify = true)
 	{
-		var client = new TelegramBotClient(this._token);
+		var client = new TelegramBotClient(new TelegramBotClientOptions(this._token, this._baseUrl));
 
 		await client.SendMessage(this._staffChatId, message, parseMode: ParseMode.Markdown,
 			disableNotification: !notify);
@@ -50,7 +52,7 @@ public class TelegramService : IAlertService
 
 	public async Task SendPhoto2StaffAsync(string photoPath, string message)
 	{
-		var client = new TelegramBotClient(this._token);
+		var client = new TelegramBotClient(new TelegramBotClientOptions(this._token, this._baseUrl));
 		
 		// The stream is disposed only after the upload is awaited; disposing earlier would cut the
 		// upload short.
