@@ -30,7 +30,7 @@ namespace MelriNex.Kiosk.Backend.Controllers
         public async Task<IActionResult> CompareDocumentToLive(string sessionId, string docPortriantFileName)
         {
             var livePhotoResult = _liveCaptureDevice.LiveCapture(sessionId);
-            var confidence = await _liveCaptureDevice.Compare(sessionId, docPortriantFileName, livePhotoResult.LocalPath);
+            var confidence = await _liveCaptureDevice.Compare(sessionId, docPortriantFileName, livePhotoResult.FileName);
 
             var result = new LiveCompareResult()
             {

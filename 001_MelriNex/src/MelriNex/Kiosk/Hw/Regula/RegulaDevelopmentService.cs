@@ -17,9 +17,9 @@ namespace MelriNex.Kiosk.Hw.Regula
         public ScannerStatus Connect() => _options.CurrentValue.GetOption().Status;
 
         /// <summary>
-        /// Always reports Connecting, whatever the configured status.
+        /// Always reports Disconnected, as the reader does after a disconnect, whatever the configured status.
         /// </summary>
-        public ScannerStatus Disconnect() => ScannerStatus.Connecting;
+        public ScannerStatus Disconnect() => ScannerStatus.Disconnected;
 
         public bool ProcessServiceDiagnostic() => _options.CurrentValue.GetOption().ProcessServiceDiagnostic;
 
@@ -36,7 +36,7 @@ namespace MelriNex.Kiosk.Hw.Regula
                 var photo = devOptions.DocumentFacePhotoUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.DocumentFacePhotoUrl, "docPortraint_").Result : null;
                 var scanPageIR = devOptions.ScanPageIRUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageIRUrl, "ir_").Result : null;
                 var ScanPageUV = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "uv_").Result : null;
-                var ScanPageWite = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "white_").Result : null;
+                var ScanPageWite = devOptions.ScanPageWiteUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageWiteUrl, "white_").Result : null;
                 // The with copies leave the configured sample untouched, so image fields from one
                 // session never leak into the next.
                 var dev = devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = ScanPageUV, ScanPageWite = ScanPageWite } };

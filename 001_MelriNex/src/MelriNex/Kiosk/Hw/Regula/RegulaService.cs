@@ -75,7 +75,7 @@ namespace MelriNex.Kiosk.Hw.Regula
             _regulaReader.DoShowWarningsAsErrors = true;
 
             _regulaReader.MakeScannedList = options.Results.CreateListOfScans;
-            _regulaReader.ClearListOnStartAndConnect = options.Results.CreateListOfScans;
+            _regulaReader.ClearListOnStartAndConnect = options.Results.ClearListOnStart;
             _regulaReader.SaveImages = options.Results.SaveImages;
             _regulaReader.SaveOnlyIncorrectScans = options.Results.SaveOnlyIncorectScans;
             _regulaReader.GroupResultsByStatus = options.Results.GroupResultsByStatus;
@@ -93,7 +93,7 @@ namespace MelriNex.Kiosk.Hw.Regula
             _regulaReader.SavingFormatExtension = options.Results.GraphicFormat;
             _regulaReader.CompressionRatio = options.Results.CompressionRatio;
             _regulaReader.MRZFileName = options.Results.MRZResultsFilename;
-            _regulaReader.PhotoFileName = options.Results.MRZResultsFilename;
+            _regulaReader.PhotoFileName = options.Results.MRZPhotoFilename;
             _regulaReader.TextResultsFileName = options.Results.MRZTextResultsFilename;
             _regulaReader.EncryptResults = options.Results.Encription;
             _regulaReader.EncryptionPassword = options.Results.EncriptionPassword;
@@ -521,14 +521,13 @@ namespace MelriNex.Kiosk.Hw.Regula
             // RPRM_ResultType_GraphicPortrait faces
             if (_regulaReader.IsReaderResultTypeAvailable((int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_GraphicPortrait) > 0)
             {
-                // The SDK's own portrait file is copied into the session folder as face.jpg.
-                // File.Copy does not overwrite, so a second scan under the same session id throws
-                // here instead of replacing the file.
+                // The SDK's own portrait file is copied into the session folder as face.jpg,
+                // replacing the one that an earlier scan under the same session id left.
                 string file = Path.Combine((string)_regulaReader.CurrentResultsFolder, "face_image.jpg");
                 if (File.Exists(file))
                 {
                     string newFilePath = Path.Combine(resultSessionPath, "face.jpg");
-                    File.Copy(file, newFilePath);
+                    File.Copy(file, newFilePath, true);
                     _lastScanResultSet.LiveFacePhoto = newFilePath;
                 }
             }

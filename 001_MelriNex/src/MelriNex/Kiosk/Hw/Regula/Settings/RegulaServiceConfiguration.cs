@@ -67,6 +67,6 @@ public record RegulaResultOptions
     public string MRZResultsFilename { get; set; } = "MRZ";
     public string MRZPhotoFilename { get; set; } = "MRZ_photo";
     public string MRZTextResultsFilename { get; set; } = "MRZ_text";
-    public bool Encription;
+    public bool Encription { get; set; }
     public string EncriptionPassword { get; set; } = "";
 }

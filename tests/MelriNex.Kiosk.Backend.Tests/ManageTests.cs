@@ -1,0 +1,69 @@
+using System.Net.Http.Json;
+using MelriNex.Kiosk.MiniCpl.Client;
+
+namespace MelriNex.Kiosk.Backend.Tests;
+
+[Collection("kiosk")]
+public class ManageTests(KioskFixture kiosk)
+{
+    [Fact]
+    public async Task Fetch_a_file_returns_the_saved_file()
+    {
+        Directory.CreateDirectory(Path.Combine(kiosk.SaveFilesPath, "fetch"));
+        File.WriteAllBytes(Path.Combine(kiosk.SaveFilesPath, "fetch", "page.jpg"), KioskFixture.Sample("white.jpg"));
+
+        var response = await kiosk.Production.CreateClient().GetAsync("/files/fetch/page.jpg");
+
+        Assert.Equal(KioskFixture.Sample("white.jpg"), await response.Content.ReadAsByteArrayAsync());
+    }
+
+    [Fact]
+    public async Task Diagnostic_that_fails_sends_only_the_days_error_lines_to_the_tech_chat()
+    {
+        var before = kiosk.TelegramCalls().Length;
+
+        var response = await kiosk.Production.CreateClient().GetAsync("/diagnostic");
+
+        Assert.False(await response.Content.ReadFromJsonAsync<bool>());
+        var sent = Assert.Single(kiosk.TelegramCalls()[before..]);
+        Assert.Equal(-1002L, (long)sent["chat_id"]!);
+        var text = (string)sent["text"]!;
+        Assert.StartsWith("**Сбой в работе киоска!!!**\nHotel id: 1, Kiosk id: 1\n```", text);
+        var logLines = text.Split("```")[1].Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        Assert.Contains(logLines, line => line.Contains("Camera not ready"));
+        Assert.All(logLines, line => Assert.True(line.Contains("[ERR]") || line.Contains("[FTL]"), line));
+    }
+
+    [Fact]
+    public async Task Diagnostic_when_all_is_well_answers_true_each_time_and_sends_nothing()
+    {
+        kiosk.ResetDocument();
+        var client = kiosk.Backend("Production", Path.Combine(kiosk.Root, "files-diagnostic"),
+            ("FaceCameraDevelopmentConfiguration:IsDevelopment", "true")).CreateClient();
+        var before = kiosk.TelegramCalls().Length;
+
+        var first = await client.GetFromJsonAsync<bool>("/diagnostic");
+        var second = await client.GetFromJsonAsync<bool>("/diagnostic");
+
+        Assert.True(first && second);
+        Assert.Equal(before, kiosk.TelegramCalls().Length);
+    }
+
+    [Fact]
+    public async Task Check_in_uploads_the_sessions_files_and_posts_the_session()
+    {
+        var folder = Directory.CreateDirectory(Path.Combine(kiosk.SaveFilesPath, "checkin")).FullName;
+        var files = new Dictionary<string, byte[]> { ["selfie.jpg"] = KioskFixture.Sample("selfie.jpg"), ["doc.jpg"] = KioskFixture.Sample("portrait.jpg"), ["white.jpg"] = KioskFixture.Sample("white.jpg") };
+        foreach (var (name, content) in files) File.WriteAllBytes(Path.Combine(folder, name), content);
+        var session = new GuestCheckInSession { SessionId = "checkin", LiveFacePhoto = "selfie.jpg", DocumentDocumentFacePhoto = "doc.jpg", DocumentScans = ["white.jpg", null] };
+
+        var response = await kiosk.Production.CreateClient().PostAsJsonAsync("/checkin", session);
+
+        response.EnsureSuccessStatusCode();
+        foreach (var (name, content) in files)
+            Assert.Equal(content, File.ReadAllBytes(Path.Combine(kiosk.Received, "upload", "checkin", name)));
+        var posted = System.Text.Json.JsonSerializer.Deserialize<GuestCheckInSession>(File.ReadAllText(Path.Combine(kiosk.Received, "minicpl", "checkin.json")), System.Text.Json.JsonSerializerOptions.Web)!;
+        Assert.Equal(("selfie.jpg", "doc.jpg", "white.jpg"), (posted.LiveFacePhoto, posted.DocumentDocumentFacePhoto, posted.DocumentScans[0]));
+        Assert.True(DateTime.UtcNow - posted.TimeStamp < TimeSpan.FromMinutes(1));
+    }
+}
