@@ -1,6 +1,7 @@
 using MelriNex.Kiosk.Alerts;
 using MelriNex.Kiosk.Hw;
 using MelriNex.Kiosk.Hw.Configuration;
+using MelriNex.Kiosk.Infrastructure;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 
@@ -34,6 +35,7 @@ namespace MelriNex.Kiosk.Backend.Controllers
         public async Task<ActionResult> PostStaffMessageWithPicture(string sessionId, string fileName, string message)
         {
             var localPath = Path.Combine(_kioskOptions.SaveFilesPath, sessionId, fileName);
+            FilesHttpClient.EnsureInsideSaveFolder(_kioskOptions.SaveFilesPath, Path.Combine(_kioskOptions.SaveFilesPath, sessionId), localPath);
             if (!System.IO.File.Exists(localPath)) return NotFound();
             await _alertService.SendPhoto2StaffAsync(localPath, message);
             return Ok();

@@ -1,4 +1,5 @@
 using MelriNex.Kiosk.Hw.Configuration;
+using MelriNex.Kiosk.Infrastructure;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using System.Net.Mime;
@@ -26,6 +27,7 @@ namespace MelriNex.Kiosk.Backend.Controllers
         public IActionResult GetFile(string sessionid, string filename)
         {
             var localPath = Path.Combine(_resultPath, sessionid, filename);
+            FilesHttpClient.EnsureInsideSaveFolder(_resultPath, Path.Combine(_resultPath, sessionid), localPath);
             if (!System.IO.File.Exists(localPath)) return NotFound();
 
             var fileStream = System.IO.File.OpenRead(localPath);

@@ -2,6 +2,7 @@ using MelriNex.Kiosk.Alerts;
 using MelriNex.Kiosk.Hw;
 using MelriNex.Kiosk.Hw.Configuration;
 using MelriNex.Kiosk.Hw.Findface.Client;
+using MelriNex.Kiosk.Infrastructure;
 using MelriNex.Kiosk.MiniCpl.Client;
 using MelriNex.Kiosk.Upload.Client;
 using Microsoft.AspNetCore.Mvc;
@@ -67,6 +68,10 @@ namespace MelriNex.Kiosk.Backend.Controllers
         {
             var apiKey = "<upload-api-key>";
             var resultDir = Path.Combine(_kioskOptions.SaveFilesPath, model.SessionId);
+            foreach (var fileName in model.DocumentScans.Where(x => x != null).Append(model.LiveFacePhoto).Append(model.DocumentDocumentFacePhoto))
+            {
+                FilesHttpClient.EnsureInsideSaveFolder(_kioskOptions.SaveFilesPath, resultDir, Path.Combine(resultDir, fileName));
+            }
 
             var files = new List<FileParameter>()
             {

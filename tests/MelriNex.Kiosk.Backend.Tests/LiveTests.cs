@@ -1,6 +1,9 @@
+using System.Net;
 using System.Net.Http.Json;
 using MelriNex.Kiosk.Backend.Models;
+using MelriNex.Kiosk.Hw.Findface.Client;
 using MelriNex.Kiosk.Hw.Models;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -72,5 +75,31 @@ public class LiveTests(KioskFixture kiosk)
         Assert.Equal(1.0, retried.Confidence);
         Assert.Equal(logins + 1, Logins());
         Assert.NotEqual("refused", cache.Get<string>("token"));
+    }
+
+    [Fact]
+    public async Task A_face_server_that_refuses_the_fresh_token_too_is_asked_once_more_and_the_compare_answers_minus_1()
+    {
+        var refusing = new RefusingFaceServer();
+        var backend = kiosk.Production.WithWebHostBuilder(builder => builder.ConfigureTestServices(services =>
+            services.AddHttpClient(nameof(FFaceHttpClient)).ConfigurePrimaryHttpMessageHandler(() => refusing)));
+        var folder = Directory.CreateDirectory(Path.Combine(kiosk.SaveFilesPath, "refused")).FullName;
+        File.WriteAllBytes(Path.Combine(folder, "a.jpg"), KioskFixture.Sample("portrait.jpg"));
+
+        var response = await backend.CreateClient().PostAsync("/live/compare/refused/a.jpg/a.jpg", null).WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal(-1, (await response.Content.ReadFromJsonAsync<LiveCompareResult>())!.Confidence);
+        Assert.Equal(2, refusing.Requests);
+    }
+
+    private sealed class RefusingFaceServer : HttpMessageHandler
+    {
+        public int Requests;
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Interlocked.Increment(ref Requests);
+            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.Unauthorized));
+        }
     }
 }

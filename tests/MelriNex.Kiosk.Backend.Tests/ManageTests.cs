@@ -1,5 +1,8 @@
 using System.Net.Http.Json;
+using System.Text.Json;
+using MelriNex.Kiosk.Backend.Models;
 using MelriNex.Kiosk.MiniCpl.Client;
+using Microsoft.AspNetCore.Http;
 
 namespace MelriNex.Kiosk.Backend.Tests;
 
@@ -65,5 +68,29 @@ public class ManageTests(KioskFixture kiosk)
         var posted = System.Text.Json.JsonSerializer.Deserialize<GuestCheckInSession>(File.ReadAllText(Path.Combine(kiosk.Received, "minicpl", "checkin.json")), System.Text.Json.JsonSerializerOptions.Web)!;
         Assert.Equal(("selfie.jpg", "doc.jpg", "white.jpg"), (posted.LiveFacePhoto, posted.DocumentDocumentFacePhoto, posted.DocumentScans[0]));
         Assert.True(DateTime.UtcNow - posted.TimeStamp < TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public async Task Files_outside_the_save_folder_are_neither_read_nor_written()
+    {
+        // The save folder is files-outside/files, so ".." leads to the picture beside it.
+        var outside = Directory.CreateDirectory(Path.Combine(kiosk.Root, "files-outside")).FullName;
+        File.WriteAllBytes(Path.Combine(outside, "outside.jpg"), KioskFixture.Sample("portrait.jpg"));
+        var backend = kiosk.Backend("Production", Path.Combine(outside, "files"));
+        var received = Directory.GetFiles(kiosk.Received, "*", SearchOption.AllDirectories).Length;
+        // A client would send these paths normalised, so they are made as the server receives them.
+        Task<HttpContext> Send(string method, string path) => backend.Server.SendAsync(context => (context.Request.Method, context.Request.Path) = (method, path));
+
+        await Assert.ThrowsAsync<ArgumentException>(() => Send("GET", "/files/../outside.jpg"));
+        await Assert.ThrowsAsync<ArgumentException>(() => backend.CreateClient().PostAsync("/Pic2Staff?sessionId=..&fileName=outside.jpg&message=x", null));
+        await Assert.ThrowsAsync<ArgumentException>(() => backend.CreateClient().PostAsJsonAsync("/checkin", new GuestCheckInSession { SessionId = "..", LiveFacePhoto = "outside.jpg", DocumentDocumentFacePhoto = "outside.jpg", DocumentScans = [] }));
+        await Send("POST", "/connect");
+        await Assert.ThrowsAsync<ArgumentException>(() => Send("POST", "/scan/.."));
+        await Assert.ThrowsAsync<ArgumentException>(() => Send("POST", "/live/.."));
+        var compare = await Send("POST", "/live/compare/../outside.jpg/outside.jpg");
+
+        Assert.Equal(300, (await JsonSerializer.DeserializeAsync<LiveCompareResult>(compare.Response.Body, JsonSerializerOptions.Web))!.Confidence);
+        Assert.Equal(received, Directory.GetFiles(kiosk.Received, "*", SearchOption.AllDirectories).Length);
+        Assert.Single(Directory.GetFiles(outside));
     }
 }

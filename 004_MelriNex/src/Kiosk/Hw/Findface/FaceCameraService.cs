@@ -5,6 +5,7 @@ using MelriNex.Kiosk.Hw.Configuration;
 using MelriNex.Kiosk.Hw.Findface.Client;
 using MelriNex.Kiosk.Hw.Findface.Settings;
 using MelriNex.Kiosk.Hw.Models;
+using MelriNex.Kiosk.Infrastructure;
 
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -40,6 +41,8 @@ public class FaceCameraService : ILivecaptureDevice
         var selfiePath = Path.Combine(_resultPath, sessionId , selfieFileName);
         try
         {
+            FilesHttpClient.EnsureInsideSaveFolder(_resultPath, Path.Combine(_resultPath, sessionId), path);
+            FilesHttpClient.EnsureInsideSaveFolder(_resultPath, Path.Combine(_resultPath, sessionId), selfiePath);
             var documentDetections = await _ffHttpClient.DetectAsync(System.IO.File.OpenRead(path));
             // A non-OK detect reply has no objects, so a failed detection also ends here with -1.
             if (documentDetections.objects == null || documentDetections.objects.face == null)
@@ -82,6 +85,7 @@ public class FaceCameraService : ILivecaptureDevice
         var outputFileName = "selfie_" + Path.ChangeExtension(Path.GetRandomFileName(), ".jpg");
 
         var outputFileDirectory = Path.Combine(_resultPath, sessionId);
+        FilesHttpClient.EnsureInsideSaveFolder(_resultPath, outputFileDirectory, Path.Combine(outputFileDirectory, outputFileName));
 
         if (!System.IO.Directory.Exists(outputFileDirectory))
         {
@@ -106,7 +110,7 @@ public class FaceCameraService : ILivecaptureDevice
         // one of its values.
         VideoCaptureAPIs videoCaptureAPI = (VideoCaptureAPIs)_faceCameraOptions.VideoCaptureAPI;
 
-        var camera = new VideoCapture(_faceCameraOptions.CameraIndex, videoCaptureAPI)
+        using var camera = new VideoCapture(_faceCameraOptions.CameraIndex, videoCaptureAPI)
         {
             AutoFocus = _faceCameraOptions.AutoFocus
         };
@@ -116,7 +120,7 @@ public class FaceCameraService : ILivecaptureDevice
             throw new HardwareException("Camera not ready");
         }
 
-        var img = new Mat();
+        using var img = new Mat();
         // A failed frame read writes no file and throws nothing. Callers must check that the file
         // exists.
         if (camera.Read(img))

@@ -56,7 +56,7 @@ namespace MelriNex.Kiosk.Infrastructure
             }
         }
 
-        private static void EnsureInsideSaveFolder(string basePath, string dirPath, string filePath)
+        internal static void EnsureInsideSaveFolder(string basePath, string dirPath, string filePath)
         {
             // An empty or null base path is taken as the current directory, matching how a
             // relative Combine result resolves.
@@ -70,7 +70,7 @@ namespace MelriNex.Kiosk.Infrastructure
             if (!dirFull.StartsWith(baseFull + Path.DirectorySeparatorChar, StringComparison.Ordinal)
                 || !string.Equals(Path.GetDirectoryName(fileFull), dirFull, StringComparison.Ordinal))
             {
-                throw new ArgumentException("The session id or prefix does not resolve to a location inside the save folder.");
+                throw new ArgumentException("The session id or file name does not resolve to a location inside the save folder.");
             }
         }
     }

@@ -2,6 +2,7 @@ using MelriNex.Kiosk.Hw.Regula.Models;
 using MelriNex.Kiosk.Hw.Regula.Settings;
 using MelriNex.Kiosk.Hw.Configuration;
 using MelriNex.Kiosk.Hw.Models;
+using MelriNex.Kiosk.Infrastructure;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Configuration;
@@ -131,7 +132,7 @@ namespace MelriNex.Kiosk.Hw.Regula
             if (options.Device.Authenticity.ImagePatterns) doAuthenticity += 4;
             if (options.Device.Authenticity.RetrorectiveProtection) doAuthenticity += 8;
             if (options.Device.Authenticity.UVSecurityFibers) doAuthenticity += 16;
-            if (options.Device.Authenticity.IRTransparency) doAuthenticity += 2048;
+            if (options.Device.Authenticity.IRTransparency) doAuthenticity += 32;
             if (options.Device.Authenticity.SecurityText) doAuthenticity += 64;
             if (options.Device.Authenticity.IPI) doAuthenticity += 128;
             if (options.Device.Authenticity.PhotoEmbeddingType) doAuthenticity += 512;
@@ -280,6 +281,7 @@ namespace MelriNex.Kiosk.Hw.Regula
                 return null;
             }
 
+            FilesHttpClient.EnsureInsideSaveFolder(_resultPath, Path.Combine(_resultPath, sessionId), Path.Combine(_resultPath, sessionId, "face.jpg"));
             _sessionId = sessionId;
 
             GetDeviceInfo(_sessionId);

@@ -10,7 +10,7 @@ namespace MelriNex.Kiosk.Hw.Findface.Client;
 
 /// <summary>
 /// Puts the cached login token on every recognition request. On 401 it waits 5 seconds, then forces
-/// a fresh login.
+/// a fresh login and sends the request once more.
 /// </summary>
 internal class FFaceAuthorizationDelegatingHandler : DelegatingHandler
 {
@@ -38,13 +38,14 @@ internal class FFaceAuthorizationDelegatingHandler : DelegatingHandler
         if (response.StatusCode == HttpStatusCode.Unauthorized)
         {
             _logger.LogWarning("Unauthorized request: {Method} {Path}", request.Method, request.RequestUri?.PathAndQuery);            
+            response.Dispose();
 
             await Task.Delay(_sleepTimeSpan, cancellationToken);
             // true bypasses the cache, so a token the server rejected is not reused.
             var newToken = await _loginHttpClient!.GetAuthToken(true, cancellationToken: cancellationToken);            
 
             request.Headers.Authorization = new AuthenticationHeaderValue("Token", newToken);
-            return await this.SendAsync(request, cancellationToken);
+            return await base.SendAsync(request, cancellationToken);
         }
 
         return response;
