@@ -18,7 +18,7 @@ namespace MelriNex.Kiosk.Backend.Controllers
 
         [ProducesResponseType(typeof(CreateFileResult), 200)]
         [HttpPost("/live/{sessionId}")]
-        public IActionResult Test(string sessionId)
+        public IActionResult LiveCapture(string sessionId)
         {
             var result = _liveCaptureDevice.LiveCapture(sessionId);
             return Ok(result);

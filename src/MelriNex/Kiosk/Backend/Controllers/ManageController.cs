@@ -39,9 +39,9 @@ namespace MelriNex.Kiosk.Backend.Controllers
         public async Task<ActionResult> Diagnostic()
         {
             var liveCaptureDeviceResponse = await _liveCaptureDevice.ProcessServiceDiagnostic();
-            var scannerDevice_liveCaptureDeviceResponse = _scanner.ProcessServiceDiagnostic();
+            var scannerDeviceResponse = _scanner.ProcessServiceDiagnostic();
 
-            var successResult = liveCaptureDeviceResponse & scannerDevice_liveCaptureDeviceResponse;
+            var successResult = liveCaptureDeviceResponse & scannerDeviceResponse;
             if (!successResult)
             {
                 var resultDir = _kioskOptions.SaveFilesPath;

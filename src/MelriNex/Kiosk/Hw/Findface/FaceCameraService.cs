@@ -60,12 +60,12 @@ public class FaceCameraService : ILivecaptureDevice
             // scores 0.4 and 0.9 give 0.9.
             foreach (DetectFace faceLeft in documentDetections.objects.face)
             {
-                foreach (DetectFace cc in selfieDetections.objects.face)
+                foreach (DetectFace faceRight in selfieDetections.objects.face)
                 {
-                    var dd = await _ffHttpClient.ValidationDetect(faceLeft.id, cc.id);
-                    if (dd.confidence > compResult)
+                    var verifyResponse = await _ffHttpClient.ValidationDetect(faceLeft.id, faceRight.id);
+                    if (verifyResponse.confidence > compResult)
                     {
-                        compResult = dd.confidence;
+                        compResult = verifyResponse.confidence;
                     }
                 }
             }

@@ -35,11 +35,11 @@ namespace MelriNex.Kiosk.Hw.Regula
             {
                 var photo = devOptions.DocumentFacePhotoUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.DocumentFacePhotoUrl, "docPortraint_").Result : null;
                 var scanPageIR = devOptions.ScanPageIRUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageIRUrl, "ir_").Result : null;
-                var ScanPageUV = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "uv_").Result : null;
-                var ScanPageWite = devOptions.ScanPageWiteUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageWiteUrl, "white_").Result : null;
+                var scanPageUV = devOptions.ScanPageUVUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageUVUrl, "uv_").Result : null;
+                var scanPageWite = devOptions.ScanPageWiteUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageWiteUrl, "white_").Result : null;
                 // The with copies leave the configured sample untouched, so image fields from one
                 // session never leak into the next.
-                var dev = devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = ScanPageUV, ScanPageWite = ScanPageWite } };
+                var dev = devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = scanPageUV, ScanPageWite = scanPageWite } };
                 return dev;
             }
             else
