@@ -87,7 +87,7 @@ namespace MelriNex.Kiosk.Backend.Controllers
             await _kioskUploadClient.FileAsync(model.SessionId, apiKey, files);
 
             model.TimeStamp = DateTime.Now.ToUniversalTime();
-            var result = await _miniCplClient.KioskAsync(model);
+            await _miniCplClient.KioskAsync(model);
 
             return Ok();
         }

@@ -39,8 +39,7 @@ namespace MelriNex.Kiosk.Hw.Regula
                 var scanPageWite = devOptions.ScanPageWiteUrl != null ? _filesHttpClient.DownloadFileAsync(sessionId, devOptions.ScanPageWiteUrl, "white_").Result : null;
                 // The with copies leave the configured sample untouched, so image fields from one
                 // session never leak into the next.
-                var dev = devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = scanPageUV, ScanPageWite = scanPageWite } };
-                return dev;
+                return devOptions.ScannerDocument with { Document = devOptions.ScannerDocument.Document with {DocumentFacePhoto = photo, ScanPageIR = scanPageIR, ScanPageUV = scanPageUV, ScanPageWite = scanPageWite } };
             }
             else
                 return devOptions.ScannerDocument;

@@ -339,7 +339,7 @@ namespace MelriNex.Kiosk.Hw.Regula
                 {
                     dynamic info = _regulaReader.CheckReaderResultJSON((int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_DeviceInfo, i, 0);
                     dynamic json = RegulaReaderExtensions.ToJson(info);
-                    string tranId = json["Info"]?["TransactionID"]?.GetValue<string>()?.ToString();
+                    string tranId = json["Info"]?["TransactionID"]?.GetValue<string>();
                     _logger.LogInformation("Regula: Get DeviceInfo: [{DeviceInfoIndex}/{DeviceInfoCount}] TransactionId: {TransactionId}, SessionId: {SessionId}", i, count, tranId, sessionId);
                 }
             }
@@ -664,7 +664,7 @@ namespace MelriNex.Kiosk.Hw.Regula
                 field = fields.FirstOrDefault(n => n.FieldName == fieldName);
             }
 
-            return field?.Value ?? null;
+            return field?.Value;
         }
 
         private DateOnly GetFieldDateValue(Fieldlist[] fields, string fieldName, string dateFormat)

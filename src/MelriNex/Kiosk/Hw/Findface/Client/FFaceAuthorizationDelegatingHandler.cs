@@ -29,7 +29,7 @@ internal class FFaceAuthorizationDelegatingHandler : DelegatingHandler
     {
         _logger.LogInformation("Send request: {Method} {Path}", request.Method, request.RequestUri?.PathAndQuery);
 
-        var token = await _loginHttpClient!.GetAuthToken(false, cancellationToken: cancellationToken);
+        var token = await _loginHttpClient.GetAuthToken(false, cancellationToken: cancellationToken);
 
         // Set per request, overriding the client's default Token header.
         request.Headers.Authorization = new AuthenticationHeaderValue("Token", token);
@@ -42,7 +42,7 @@ internal class FFaceAuthorizationDelegatingHandler : DelegatingHandler
 
             await Task.Delay(_sleepTimeSpan, cancellationToken);
             // true bypasses the cache, so a token the server rejected is not reused.
-            var newToken = await _loginHttpClient!.GetAuthToken(true, cancellationToken: cancellationToken);            
+            var newToken = await _loginHttpClient.GetAuthToken(true, cancellationToken: cancellationToken);            
 
             request.Headers.Authorization = new AuthenticationHeaderValue("Token", newToken);
             return await base.SendAsync(request, cancellationToken);

@@ -37,7 +37,6 @@ public class FFaceHttpClient : IFFaceHttpClient
         var urlBuilder_ = new System.Text.StringBuilder();
         urlBuilder_.Append("detect");
         var _url = new Uri(urlBuilder_.ToString(), UriKind.RelativeOrAbsolute);
-        var client_ = _httpClient;
         using var request_ = new HttpRequestMessage(HttpMethod.Post, _url);
         using var content = new MultipartFormDataContent
             {
@@ -46,7 +45,7 @@ public class FFaceHttpClient : IFFaceHttpClient
             };
 
         request_.Content = content;
-        var response_ = await client_.SendAsync(request_);
+        var response_ = await _httpClient.SendAsync(request_);
         
         if (response_.StatusCode == HttpStatusCode.OK)
         {
@@ -71,8 +70,7 @@ public class FFaceHttpClient : IFFaceHttpClient
         // as "detection%3aabc".
         urlBuilder_.Append("/?" + queryParams.ToString());
         var _url = new Uri(urlBuilder_.ToString(), UriKind.RelativeOrAbsolute);
-        var client_ = _httpClient;
-        var response_ = await client_.GetAsync(_url);
+        var response_ = await _httpClient.GetAsync(_url);
         if (response_.StatusCode == HttpStatusCode.OK)
         {
             string responseStr = await response_.Content.ReadAsStringAsync();
