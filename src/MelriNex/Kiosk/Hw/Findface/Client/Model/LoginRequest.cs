@@ -108,20 +108,20 @@ namespace MelriNex.Kiosk.Hw.Findface.Client.Model
 
     public class Cards
     {
-        public Human1 human { get; set; }
-        public Car1 car { get; set; }
+        public HumanCards human { get; set; }
+        public CarCards car { get; set; }
     }
 
     /// <summary>
     /// Cards report total and active rather than matched, hence separate types from Human and Car.
     /// </summary>
-    public class Human1
+    public class HumanCards
     {
         public int total { get; set; }
         public int active { get; set; }
     }
 
-    public class Car1
+    public class CarCards
     {
         public int total { get; set; }
         public int active { get; set; }
